@@ -37,12 +37,7 @@ namespace InstaladorCadeiaV2.Tests
         [Fact]
         public void InstalarPoeRaizEmRootIntermediariaEmCaEFechar()
         {
-            int porta = PortaLivre();
-            var servidor = new ServidorDownloads.ServidorDownloads(Dados, porta);
-            servidor.Start();
-            Resultado r;
-            try { r = Clicar(porta); }
-            finally { servidor.Stop(); }
+            Resultado r = Servir(Dados);
 
             Assert.Equal(new[] { "Sucesso" }, r.Legendas);
             Assert.Equal("Fechar", r.Botao);
