@@ -35,7 +35,7 @@ namespace InstaladorCadeiaV2
             System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.FileName = "regsvr32";
-            p.StartInfo.Arguments = " /s " + AppDomain.CurrentDomain.BaseDirectory + "capicom.dll";
+            p.StartInfo.Arguments = " /s \"" + AppDomain.CurrentDomain.BaseDirectory + "capicom.dll\"";
             p.StartInfo.CreateNoWindow = true;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.Start();
@@ -47,7 +47,7 @@ namespace InstaladorCadeiaV2
             System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.FileName = "regsvr32";
-            p.StartInfo.Arguments = " /u /s " + AppDomain.CurrentDomain.BaseDirectory + "capicom.dll";
+            p.StartInfo.Arguments = " /u /s \"" + AppDomain.CurrentDomain.BaseDirectory + "capicom.dll\"";
             p.StartInfo.CreateNoWindow = true;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.Start();

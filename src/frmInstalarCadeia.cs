@@ -190,7 +190,7 @@ namespace InstaladorCadeiaV2
             {
                 if (System.IO.File.Exists(name))
                 {
-                    System.IO.File.Delete(AppDomain.CurrentDomain.BaseDirectory + name);
+                    System.IO.File.Delete(name);
                 }
             }
             catch (Exception ex)
@@ -203,7 +203,7 @@ namespace InstaladorCadeiaV2
         {
             this.pgbProgresso.Maximum = 100;
 			HttpWebRequest webRequest; 
-			HttpWebResponse webResponse;
+			HttpWebResponse webResponse = null;
 			WebClient fileReader = new WebClient();
             try
             {
@@ -226,7 +226,6 @@ namespace InstaladorCadeiaV2
                     UpdateProgessCallback up = new UpdateProgessCallback(UpdateProgress);
                     this.Invoke(up, new object[] { strLocal.Length, totalBytes, fileName });
                 }
-				webResponse.Close();
             }
             catch (WebException ex)
             {
@@ -241,13 +240,14 @@ namespace InstaladorCadeiaV2
                 // Closes all streams. 
                 if (strResponse != null) strResponse.Close();
                 if (strLocal != null) strLocal.Close();
+                if (webResponse != null) webResponse.Close();
                 fileReader.Dispose();
             }
         }
 
         private void UpdateProgress(Int64 BytesRead, Int64 TotalBytes, string fileName)
         {
-            PercentProgress = Convert.ToInt32((BytesRead * 100) / TotalBytes);
+            PercentProgress = TotalBytes > 0 ? Convert.ToInt32((BytesRead * 100) / TotalBytes) : 0;
             pgbProgresso.Value = PercentProgress;
             lbProgress.Text = PercentProgress + "%";
             lblAcao.Text = "Baixando o arquivo " + fileName + "...";
