@@ -161,16 +161,16 @@ namespace InstaladorCadeiaV2
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.Load("Chains.xml");
-                XmlNode nodeCategories = doc.DocumentElement;
+                XmlNode rootNode = doc.DocumentElement;
                 Chain chain = new Chain();
-                XmlNodeList categoriesList = nodeCategories.SelectNodes("Chain");
+                XmlNodeList chainNodes = rootNode.SelectNodes("Chain");
 
-                foreach (XmlNode nodeCategory in categoriesList)
+                foreach (XmlNode chainNode in chainNodes)
                 {
                     chain = new Chain();
-                    chain.Name = nodeCategory.Attributes["name"].Value;
-                    chain.File = nodeCategory.Attributes["file"].Value;
-                    chain.Download = nodeCategory.Attributes["download"].Value == "true" ? true : false;
+                    chain.Name = chainNode.Attributes["name"].Value;
+                    chain.File = chainNode.Attributes["file"].Value;
+                    chain.Download = chainNode.Attributes["download"].Value == "true" ? true : false;
                     chains.Add(chain);
                 }
 
@@ -199,7 +199,7 @@ namespace InstaladorCadeiaV2
             }
         }
 
-        private void Download(string FTPAddress, string fileName)
+        private void Download(string httpUrl, string fileName)
         {
             this.pgbProgresso.Maximum = 100;
 			HttpWebRequest webRequest; 
@@ -207,13 +207,13 @@ namespace InstaladorCadeiaV2
 			WebClient fileReader = new WebClient();
             try
             {
-				webRequest = (HttpWebRequest)WebRequest.Create(FTPAddress + "/" + fileName); 
+				webRequest = (HttpWebRequest)WebRequest.Create(httpUrl + "/" + fileName); 
 				webRequest.Proxy.Credentials = System.Net.CredentialCache.DefaultNetworkCredentials; 
 				webResponse = (HttpWebResponse)webRequest.GetResponse(); 
 				Int64 totalBytes = webResponse.ContentLength;
 
                 // Downloads the file. 
-                strResponse = fileReader.OpenRead(FTPAddress + "/" + fileName);
+                strResponse = fileReader.OpenRead(httpUrl + "/" + fileName);
                 // Creates a new file. 
                 strLocal = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
                 int bytesSize = 0;
@@ -254,12 +254,12 @@ namespace InstaladorCadeiaV2
             Application.DoEvents();
         }
 
-        private void UpdateProgress(int percent, string acao, int total)
+        private void UpdateProgress(int current, string acao, int total)
         {
-            int Porcento = Convert.ToInt32((percent * 100) / total);
+            int Porcento = Convert.ToInt32((current * 100) / total);
             this.lbProgress.Text = Porcento.ToString() + "%";
             this.lblAcao.Text = acao;
-            this.pgbProgresso.Value = percent;
+            this.pgbProgresso.Value = current;
             Application.DoEvents();
         }
 
