@@ -14,7 +14,7 @@ namespace InstaladorCadeiaV2
         private Stream strResponse;
         private Stream strLocal;
         private static int PercentProgress;
-        private delegate void UpdateProgessCallback(Int64 BytesRead, Int64 TotalBytes, string fileName);
+        private delegate void UpdateProgressCallback(Int64 BytesRead, Int64 TotalBytes, string fileName);
         private ServiceInstaller servicoInstalador = new ServiceInstaller();
 
         public frmInstalarCadeia()
@@ -223,7 +223,7 @@ namespace InstaladorCadeiaV2
                 while ((bytesSize = strResponse.Read(downBuffer, 0, downBuffer.Length)) > 0)
                 {
                     strLocal.Write(downBuffer, 0, bytesSize);
-                    UpdateProgessCallback up = new UpdateProgessCallback(UpdateProgress);
+                    UpdateProgressCallback up = new UpdateProgressCallback(UpdateProgress);
                     this.Invoke(up, new object[] { strLocal.Length, totalBytes, fileName });
                 }
             }
