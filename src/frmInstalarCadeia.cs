@@ -74,11 +74,10 @@ namespace InstaladorCadeiaV2
 
                 X509Store store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
                 X509Certificate2Collection collection = new X509Certificate2Collection();
-                X509Certificate2 certificate = new X509Certificate2();
                 collection.Import(certificateName);
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    certificate = collection[i];
+                    X509Certificate2 certificate = collection[i];
                     if (certificate.IssuerName.Name == certificate.SubjectName.Name)
                     {
                         store.Open(OpenFlags.ReadWrite);
@@ -104,11 +103,10 @@ namespace InstaladorCadeiaV2
 
                 X509Store store = new X509Store(StoreName.CertificateAuthority, StoreLocation.LocalMachine);
                 X509Certificate2Collection collection = new X509Certificate2Collection();
-                X509Certificate2 certificate = new X509Certificate2();
                 collection.Import(certificateName);
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    certificate = collection[i];
+                    X509Certificate2 certificate = collection[i];
                     if (certificate.IssuerName.Name != certificate.SubjectName.Name)
                     {
                         store.Open(OpenFlags.ReadWrite);
@@ -129,8 +127,7 @@ namespace InstaladorCadeiaV2
             {
                 string httpUrl = "http://www.downloads.example:80/DMCFiles/certificados";
                 this.Download(httpUrl, "Chains.xml");
-                List<Chain> chains = new List<Chain>();
-                chains = OpenXml();
+                List<Chain> chains = OpenXml();
 
                 for (int i = 0; i < chains.Count; i++)
                 {
@@ -162,15 +159,14 @@ namespace InstaladorCadeiaV2
                 doc.XmlResolver = null;
                 doc.Load("Chains.xml");
                 XmlNode rootNode = doc.DocumentElement;
-                Chain chain = new Chain();
                 XmlNodeList chainNodes = rootNode.SelectNodes("Chain");
 
                 foreach (XmlNode chainNode in chainNodes)
                 {
-                    chain = new Chain();
+                    Chain chain = new Chain();
                     chain.Name = chainNode.Attributes["name"].Value;
                     chain.File = chainNode.Attributes["file"].Value;
-                    chain.Download = chainNode.Attributes["download"].Value == "true" ? true : false;
+                    chain.Download = chainNode.Attributes["download"].Value == "true";
                     chains.Add(chain);
                 }
 
@@ -256,7 +252,7 @@ namespace InstaladorCadeiaV2
 
         private void UpdateProgress(int current, string acao, int total)
         {
-            int Porcento = Convert.ToInt32((current * 100) / total);
+            int Porcento = (current * 100) / total;
             this.lbProgress.Text = Porcento.ToString() + "%";
             this.lblAcao.Text = acao;
             this.pgbProgresso.Value = current;
